@@ -1,6 +1,5 @@
-// The start: plays Kerbal Space Program's part for the mod. It enters the flight scene, creates the mod's flight addons
-// from their KSPAddon attribute, builds the active vessel and its surroundings, then turns each typed line into a game
-// event and a physics frame, printing the state after it.
+// The start: plays Kerbal Space Program's part. It enters flight, creates the mod's addons from their KSPAddon attribute,
+// builds the scene, then turns each typed line into a game event and a frame, printing the state after it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,7 +51,7 @@ public class Flight
         for (int i = 0; i < count; i++)
         {
             GameObject g = new GameObject(title);
-            g.transform.position = at - velocity.normalized * (2f * i);
+            g.transform.position = at - new Vector3(2f * i, 0, 0);
             g.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
             Part part = g.AddComponent<Part>();
             part.partInfo = new AvailablePart { title = i == 0 ? "command pod" : title + " " + i };
@@ -109,13 +108,14 @@ public class Flight
         Console.WriteLine(Status());
     }
 
+    public int Sounds => FlightCamera.fetch.gameObject.GetComponentsInChildren<AudioSource>().Count(a => a.isPlaying);
+
     public string Status()
     {
         Vector3 at = vessel.transform.position;
         float nearest = WantedLevelManager.ActiveChasers.Select(c => Vector3.Distance(c.transform.position, at)).DefaultIfEmpty(float.NaN).Min();
-        int sounds = FlightCamera.fetch.gameObject.GetComponentsInChildren<AudioSource>().Count(a => a.isPlaying);
         return $"wanted {WantedLevelManager.WantedLevel}* destructions {WantedLevelManager.TotalDestructions} " +
             $"chasers {WantedLevelManager.ActiveChasers.Count} parts {(vessel == null ? 0 : vessel.parts.Count)}/{parked.parts.Count} " +
-            $"nearest {nearest:0} m throttle {vessel.ctrlState.mainThrottle} SAS {(vessel.ActionGroups[KSPActionGroup.SAS] ? "on" : "off")} sounds {sounds} buildings {buildings.Count(b => !b.IsDestroyed)}";
+            $"nearest {nearest:0} m throttle {vessel.ctrlState.mainThrottle} SAS {(vessel.ActionGroups[KSPActionGroup.SAS] ? "on" : "off")} sounds {Sounds} buildings {buildings.Count(b => !b.IsDestroyed)}";
     }
 }

@@ -160,13 +160,13 @@ namespace UnityEngine
             }
         }
 
+        // Models here are blank placeholders: a copy holds only the transform.
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
         {
             GameObject copy = new GameObject(original.name + "(Clone)") { activeSelf = original.activeSelf };
             copy.transform.position = position;
             copy.transform.rotation = rotation;
             copy.transform.localScale = original.transform.localScale;
-            foreach (Component c in original.components.Skip(1)) copy.Attach((Component)c.MemberwiseClone());
             return copy;
         }
     }
@@ -330,12 +330,7 @@ namespace UnityEngine
         // Moves each body by its velocity, then tells each trigger which colliders its path passed within reach of, nearest first.
         static void Simulate(float dt)
         {
-            foreach (Rigidbody rb in Live<Rigidbody>().Where(rb => !rb.isKinematic))
-            {
-                rb.transform.position += rb.velocity * dt;
-                Vector3 turn = rb.angularVelocity * (dt * 57.29578f);
-                rb.transform.rotation = Quaternion.Euler(turn.x, turn.y, turn.z) * rb.transform.rotation;
-            }
+            foreach (Rigidbody rb in Live<Rigidbody>().Where(rb => !rb.isKinematic)) rb.transform.position += rb.velocity * dt;
             List<Collider> colliders = Live<Collider>();
             var contacts = new List<(float, Collider, Collider)>();
             foreach (Collider a in colliders.Where(c => c.isTrigger))
