@@ -23,6 +23,7 @@ namespace NorvoRo
         {
             GameEvents.onPartDie.Remove(OnPartDie);
             GameEvents.OnKSCStructureCollapsing.Remove(OnBuildingDestroyed);
+            ClearWantedStatus(null);
         }
 
         void Update()

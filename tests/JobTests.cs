@@ -42,7 +42,9 @@ public class JobTests
         Assert.Equal(2, TotalDestructions);
         Do("leave", "part", "building");
         Assert.True(flight.addons[0] == null);
-        Assert.Equal(2, TotalDestructions);
+        Assert.Equal(0, TotalDestructions);
+        new Flight().Do("part");
+        Assert.Single(ActiveChasers);
     }
 
     [Fact]
@@ -219,7 +221,9 @@ public class JobTests
     [Fact]
     public void ChaserGivesUpOnALostTarget()
     {
-        Do("alt+/", "fly 1", "leave", "pod");
+        Do("alt+/");
+        Object.Destroy(vessel.rootPart.FindModuleImplementing<ModuleCommand>());
+        Do("fly 1");
         Assert.Equal(1, Count("L + RATIO + GET KAMIKAZED + TOUCH GRASS"));
         Assert.Empty(ActiveChasers);
         Assert.Equal(0, flight.Sounds);
