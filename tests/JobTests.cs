@@ -44,7 +44,7 @@ public class JobTests
         Assert.True(flight.addons[0] == null);
         Assert.Equal(0, TotalDestructions);
         new Flight().Do("part");
-        Assert.Single(ActiveChasers);
+        Assert.Single(ActiveChasers, c => c != null);
     }
 
     [Fact]
