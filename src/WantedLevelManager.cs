@@ -280,11 +280,11 @@ namespace NorvoRo
 
         void SetupAudio()
         {
-            string waterQuacc = "NorvoRo/Plugins/wanted level/scallywag";
-            string waterQuacc1 = "NorvoRo/Plugins/wanted level/scallywag1";
+            string engineClipURL = "NorvoRo/Plugins/wanted level/scallywag";
+            string engineClipURL1 = "NorvoRo/Plugins/wanted level/scallywag1";
 
-            AudioClip engineClip = GameDatabase.Instance.GetAudioClip(waterQuacc);
-            AudioClip engineClip1 = GameDatabase.Instance.GetAudioClip(waterQuacc1);
+            AudioClip engineClip = GameDatabase.Instance.GetAudioClip(engineClipURL);
+            AudioClip engineClip1 = GameDatabase.Instance.GetAudioClip(engineClipURL1);
 
             if (engineClip != null) audioSource1 = CreateConfiguredAudioSource(engineClip);
             if (engineClip1 != null) audioSource2 = CreateConfiguredAudioSource(engineClip1);
