@@ -120,12 +120,12 @@ namespace NorvoRo
         {
             ActiveChasers.RemoveAll(c => c == null);
             int targetCount = GetTargetPlaneCount(WantedLevel);
-            int missing = ActiveChasers.Count;
+            int existing = ActiveChasers.Count;
 
-            if (missing < targetCount)
+            if (existing < targetCount)
             {
-                int diff = targetCount - missing;
-                for (int i = 0; i < diff; i++) SpawnMIBOMBO(target, i + missing, targetCount);
+                int diff = targetCount - existing;
+                for (int i = 0; i < diff; i++) SpawnMIBOMBO(target, i + existing, targetCount);
             }
         }
 
