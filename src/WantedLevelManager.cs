@@ -354,10 +354,10 @@ namespace NorvoRo
             Vector3 leadPoint = CalculateLeadPoint(currentTargetPos, targetVelocity, transform.position, dynamicSpeed);
             Vector3 directionToLead = (leadPoint - transform.position).normalized;
 
-            float playerAcceleration = Vector3.Angle(targetVelocity, lastTargetVelocity) / Time.fixedDeltaTime;
+            float playerTurnRate = Vector3.Angle(targetVelocity, lastTargetVelocity) / Time.fixedDeltaTime;
             if (distanceToPlayer < BaseSpeed)
             {
-                if (playerAcceleration > 20f || empTriggered)
+                if (playerTurnRate > 20f || empTriggered)
                 {
                     empTriggered = true;
                     ExecuteEMPPriorityLock();
