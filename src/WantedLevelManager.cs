@@ -462,7 +462,7 @@ namespace NorvoRo
         private void Trigger1KmExplosion(Vector3 origin)
         {
             // Use stock FXMonger API signature: (Part originPart, Vector3d position, double radius)
-            FXMonger.Explode(null, origin, 1000f);
+            FXMonger.Explode(null, origin, ExplosionRadius);
 
             if (FlightGlobals.VesselsLoaded != null)
             {
@@ -474,7 +474,7 @@ namespace NorvoRo
                     foreach (Part p in v.parts)
                     {
                         if (p == null) continue;
-                        if (Vector3.Distance(origin, p.transform.position) <= 1000f)
+                        if (Vector3.Distance(origin, p.transform.position) <= ExplosionRadius)
                         {
                             toShatter.Add(p);
                         }
@@ -487,7 +487,7 @@ namespace NorvoRo
                 }
             }
 
-            Collider[] hitColliders = Physics.OverlapSphere(origin, 1000f);
+            Collider[] hitColliders = Physics.OverlapSphere(origin, ExplosionRadius);
             foreach (Collider col in hitColliders)
             {
                 if (col == null) continue;
@@ -497,7 +497,7 @@ namespace NorvoRo
                 Rigidbody hitRb = col.attachedRigidbody;
                 if (hitRb != null && hitRb.gameObject != this.gameObject)
                 {
-                    hitRb.AddExplosionForce(1000000f, origin, 1000f, 10f, ForceMode.Impulse);
+                    hitRb.AddExplosionForce(1000000f, origin, ExplosionRadius, 10f, ForceMode.Impulse);
                 }
             }
         }
