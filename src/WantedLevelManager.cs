@@ -181,7 +181,7 @@ namespace NorvoRo
             controller.SetTarget(target);
 
             ActiveChasers.Add(newBombo);
-            ScreenMessages.PostScreenMessage($"YOU MUST DIE!", 3.5f, ScreenMessageStyle.UPPER_LEFT);
+            ScreenMessages.PostScreenMessage("YOU MUST DIE!", 3.5f, ScreenMessageStyle.UPPER_LEFT);
         }
 
         static void SummonKraken(Vessel target)
