@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using KSP.UI.Screens.Flight.Dialogs;
 using Random = UnityEngine.Random;
 
 namespace NorvoRo

@@ -5,14 +5,6 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 
-namespace KSP.UI.Screens.Flight.Dialogs
-{
-    // The mod names this namespace; a namespace is seen from another assembly only through a type in it.
-    public class FlightDialogs
-    {
-    }
-}
-
 [AttributeUsage(AttributeTargets.Class)]
 public class KSPAddon : Attribute
 {
