@@ -146,11 +146,11 @@ namespace NorvoRo
             string bomboURL = "NorvoRo/Plugins/wanted level/MIBOMBO";
             GameObject bomboPrefab = GameDatabase.Instance.GetModel(bomboURL);
 
-            Vector3 targetVelocity = target.GetSrfVelocity().normalized;
-            if (targetVelocity.sqrMagnitude < 0.1f) targetVelocity = target.transform.forward;
+            Vector3 targetDir = target.GetSrfVelocity().normalized;
+            if (targetDir.sqrMagnitude < 0.1f) targetDir = target.transform.forward;
 
             float distanceAway = 6000f;
-            Vector3 spawnPos = target.transform.position + (targetVelocity * distanceAway);
+            Vector3 spawnPos = target.transform.position + (targetDir * distanceAway);
             Vector3 interceptDir = (target.transform.position - spawnPos).normalized;
 
             Vector3 upDir = Vector3.up;
